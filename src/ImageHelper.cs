@@ -1,0 +1,147 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+
+namespace WpfScreenCapture
+{
+	internal class ImageHelper
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static Bitmap ToBitmap(byte[] imageData)
+		{
+			using (MemoryStream memoryStream = new MemoryStream(imageData))
+			{
+				return (Bitmap)Image.FromStream(memoryStream);
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static Bitmap AdjustSealBitmapFile(Bitmap bitmap)
+		{
+			for (int i = 0; i < 3; i++)
+			{
+				global::System.Drawing.Color transparencyKey = global::System.Drawing.Color.FromArgb(255 - i, 255 - i, 255 - i);
+				bitmap.MakeTransparent(transparencyKey);
+			}
+			return bitmap;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static byte[] GetBitmapPngData(Bitmap bitmap)
+		{
+			using (MemoryStream memoryStream = new MemoryStream())
+			{
+				bitmap.Save(memoryStream, ImageFormat.Png);
+				return memoryStream.GetBuffer();
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static BitmapSource SealDataToBitmapSource(byte[] imageData, bool isPng)
+		{
+			if (isPng)
+			{
+				return ToBitmapSource(imageData);
+			}
+			File.WriteAllBytes("Seal/json_sealdata.bmp", imageData);
+			Bitmap bitmap = ToBitmap(imageData);
+			AdjustSealBitmapFile(bitmap);
+			byte[] bitmapPngData = GetBitmapPngData(bitmap);
+			File.WriteAllBytes("Seal/json_sealdata_adjust.png", bitmapPngData);
+			return ToBitmapSource(bitmapPngData);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static BitmapSource ToBitmapSource(byte[] imageData)
+		{
+			return ToBitmapSourceNew(imageData);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static global::System.Windows.Media.PixelFormat ToWPFImageFormats(global::System.Drawing.Imaging.PixelFormat pixelFormat)
+		{
+			if (pixelFormat == global::System.Drawing.Imaging.PixelFormat.Format24bppRgb)
+			{
+				return global::System.Windows.Media.PixelFormats.Bgr24;
+			}
+			if (pixelFormat == global::System.Drawing.Imaging.PixelFormat.Format32bppRgb)
+			{
+				return global::System.Windows.Media.PixelFormats.Bgr32;
+			}
+			if (pixelFormat == global::System.Drawing.Imaging.PixelFormat.Format32bppArgb)
+			{
+				return global::System.Windows.Media.PixelFormats.Bgra32;
+			}
+			if (pixelFormat == global::System.Drawing.Imaging.PixelFormat.Format8bppIndexed)
+			{
+				return global::System.Windows.Media.PixelFormats.Indexed8;
+			}
+			throw new Exception("不支持的格式");
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static BitmapSource ToBitmapSourceNew(byte[] imageData)
+		{
+			BitmapSource bitmapSource = new ImageSourceConverter().ConvertFrom(imageData) as BitmapSource;
+			bitmapSource.Freeze();
+			return bitmapSource;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static BitmapSource ToBitmapSource(global::System.Drawing.Bitmap bitmap)
+		{
+			return ToBitmapSourceNew(GetBitmapPngData(bitmap));
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static BitmapSource ToBitmapSourceFast2(Bitmap bitmap)
+		{
+			BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, bitmap.PixelFormat);
+			global::System.Windows.Media.PixelFormat pixelFormats = ToWPFImageFormats(bitmap.PixelFormat);
+			BitmapSource result = BitmapSource.Create(bitmapData.Width, bitmapData.Height, bitmap.HorizontalResolution, bitmap.VerticalResolution, pixelFormats, null, bitmapData.Scan0, bitmapData.Stride * bitmapData.Height, bitmapData.Stride);
+			bitmap.UnlockBits(bitmapData);
+			return result;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static ImageSource FromFile(string fileName)
+		{
+			BitmapImage bitmapImage = new BitmapImage();
+			using (FileStream fileStream = new FileStream(fileName, FileMode.Open))
+			{
+				bitmapImage.BeginInit();
+				bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
+				bitmapImage.StreamSource = fileStream;
+				bitmapImage.EndInit();
+			}
+			bitmapImage.Freeze();
+			return bitmapImage;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static Bitmap GetScreenSnapshot()
+		{
+			global::System.Drawing.Rectangle virtualScreen = global::System.Windows.Forms.SystemInformation.VirtualScreen;
+			Bitmap bitmap = new Bitmap(virtualScreen.Width, virtualScreen.Height, global::System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+			using (Graphics graphics = Graphics.FromImage(bitmap))
+			{
+				graphics.CopyFromScreen(virtualScreen.X, virtualScreen.Y, 0, 0, virtualScreen.Size, CopyPixelOperation.SourceCopy);
+			}
+			return bitmap;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static global::System.Windows.Rect ToRect(global::System.Windows.Point pt1, global::System.Windows.Point pt2)
+		{
+			global::System.Windows.Point point = new global::System.Windows.Point(Math.Min(pt1.X, pt2.X), Math.Min(pt1.Y, pt2.Y));
+			point = new global::System.Windows.Point(Math.Max(0.0, point.X), Math.Max(0.0, point.Y));
+			global::System.Windows.Size size = new global::System.Windows.Size(Math.Abs(pt1.X - pt2.X), Math.Abs(pt1.Y - pt2.Y));
+			return new global::System.Windows.Rect(point, size);
+		}
+	}
+}
