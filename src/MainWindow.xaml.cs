@@ -45,7 +45,7 @@ namespace WpfScreenCapture
 			WindowScreen windowScreen = new WindowScreen();
 			windowScreen.BitmapScreen = ImageHelper.GetScreenSnapshot();
 			windowScreen.CutImageEdit = cutImageEdit;
-			windowScreen.ImgCutType = ((radioStaticCut.IsChecked!=true) ? EN_ImgCutType.DynamicCut : EN_ImgCutType.StaticCut);
+			windowScreen.ImgCutType = ((radioStaticCut.IsChecked!=true) ? EN_ImgCutType.动态 : EN_ImgCutType.静态);
 			windowScreen.ShowDialog();
 			if (windowScreen.BitmapSourceCut != null)
 			{
