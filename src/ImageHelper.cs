@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Media;
@@ -14,10 +15,7 @@ namespace WpfScreenCapture
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static Bitmap ToBitmap(byte[] imageData)
 		{
-			using (MemoryStream memoryStream = new MemoryStream(imageData))
-			{
-				return (Bitmap)Image.FromStream(memoryStream);
-			}
+			return (Bitmap)Image.FromStream(new MemoryStream(imageData));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -37,7 +35,7 @@ namespace WpfScreenCapture
 			using (MemoryStream memoryStream = new MemoryStream())
 			{
 				bitmap.Save(memoryStream, ImageFormat.Png);
-				return memoryStream.GetBuffer();
+				return memoryStream.ToArray();
 			}
 		}
 
@@ -102,17 +100,24 @@ namespace WpfScreenCapture
 		public static BitmapSource ToBitmapSourceFast2(Bitmap bitmap)
 		{
 			BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, bitmap.PixelFormat);
-			global::System.Windows.Media.PixelFormat pixelFormats = ToWPFImageFormats(bitmap.PixelFormat);
-			BitmapSource result = BitmapSource.Create(bitmapData.Width, bitmapData.Height, bitmap.HorizontalResolution, bitmap.VerticalResolution, pixelFormats, null, bitmapData.Scan0, bitmapData.Stride * bitmapData.Height, bitmapData.Stride);
-			bitmap.UnlockBits(bitmapData);
-			return result;
+			try
+			{
+				global::System.Windows.Media.PixelFormat pixelFormats = ToWPFImageFormats(bitmap.PixelFormat);
+				BitmapPalette palette = (pixelFormats == global::System.Windows.Media.PixelFormats.Indexed8) ? new BitmapPalette(bitmap.Palette.Entries.Select(c => global::System.Windows.Media.Color.FromArgb(c.A, c.R, c.G, c.B)).ToList()) : null;
+				BitmapSource result = BitmapSource.Create(bitmapData.Width, bitmapData.Height, bitmap.HorizontalResolution, bitmap.VerticalResolution, pixelFormats, palette, bitmapData.Scan0, bitmapData.Stride * bitmapData.Height, bitmapData.Stride);
+				return result;
+			}
+			finally
+			{
+				bitmap.UnlockBits(bitmapData);
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static ImageSource FromFile(string fileName)
 		{
 			BitmapImage bitmapImage = new BitmapImage();
-			using (FileStream fileStream = new FileStream(fileName, FileMode.Open))
+			using (FileStream fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
 			{
 				bitmapImage.BeginInit();
 				bitmapImage.CacheOption = BitmapCacheOption.OnLoad;

@@ -32,17 +32,21 @@ namespace WpfScreenCapture
         public static bool SplitPic(string fromFile, int startX, int startY, int width, int height, string fileSaveUrl)
         {
             //从文件取得图片对象，并使用流中嵌入的颜色管理信息
-            using (FileStream fs = new FileStream(fromFile, FileMode.Open))
+            // Embedded color management is turned on. The stream stays open until the using
+            // block ends, which GDI+ needs while initImage is still drawn from; initImage is
+            // released just before it.
+            using (FileStream fs = new FileStream(fromFile, FileMode.Open, FileAccess.Read))
+            using (Image initImage = Image.FromStream(fs, true))
             {
-                // Embedded color management is turned on. The stream stays open until the using
-                // block ends, which GDI+ needs while initImage is still drawn from.
-                Image initImage = Image.FromStream(fs, true);
-
                 //要保存的图片质量
                 int imageQuality = 100;
-                // The overload below fills destImage through its ref parameter.
+                // The overload below fills destImage through its ref parameter, or returns false
+                // when the start lies at or past the source's right or bottom edge.
                 Image destImage = null;
-                SplitPic(initImage, startX, startY, width, height, ref destImage);
+                if (!SplitPic(initImage, startX, startY, width, height, ref destImage))
+                {
+                    return false;
+                }
 
                 //保存时用什么样的格式，按目标文件的扩展名取得编码器
                 ImageCodecInfo myImageCodecInfo = GetCodeInfo(fileSaveUrl);
@@ -55,9 +59,10 @@ namespace WpfScreenCapture
                 // above. Failures while saving surface as exceptions rather than as a false
                 // result.
                 destImage.Save(fileSaveUrl, myImageCodecInfo, myEncoderParameters);
+                destImage.Dispose();
             }
 
-            // Reached only when nothing threw.
+            // Reached only when the crop was made and nothing threw.
             return true;
         }
 
@@ -171,6 +176,7 @@ namespace WpfScreenCapture
             // Draws the clamped source rectangle stretched over the whole destination, which
             // scales it whenever destWidth was given.
             g.DrawImage(initImage, to, from, GraphicsUnit.Pixel);
+            g.Dispose();
 
             return true;
         }

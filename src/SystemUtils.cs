@@ -76,12 +76,12 @@ namespace WpfScreenCapture
         public static Bitmap ImageSourceToBitmap(ImageSource imageSource)
         {
             // The cast throws InvalidCastException for any ImageSource that is not a BitmapSource.
-            BitmapSource m = (BitmapSource)imageSource; //WPF类型的Bitmap
+            BitmapSource m = new FormatConvertedBitmap((BitmapSource)imageSource, PixelFormats.Pbgra32, null, 0); //WPF类型的Bitmap
 
             Bitmap bmp = new Bitmap( m.PixelWidth,  m.PixelHeight, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
             System.Drawing.Imaging.BitmapData data = bmp.LockBits(new System.Drawing.Rectangle(System.Drawing.Point.Empty, bmp.Size), System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
-            // Int32Rect.Empty copies the whole source straight into the locked bitmap memory,
-            // using GDI+'s stride.
+            // Int32Rect.Empty copies the whole source, converted above to the bitmap's premultiplied
+            // 32-bit layout, into the locked bitmap memory, using GDI+'s stride.
             m.CopyPixels(Int32Rect.Empty, data.Scan0, data.Height * data.Stride, data.Stride);
             bmp.UnlockBits(data);
 
