@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -12,13 +11,11 @@ namespace WpfScreenCapture
 {
 	internal class ImageHelper
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static Bitmap ToBitmap(byte[] imageData)
 		{
 			return (Bitmap)Image.FromStream(new MemoryStream(imageData));
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static Bitmap AdjustSealBitmapFile(Bitmap bitmap)
 		{
 			for (int i = 0; i < 3; i++)
@@ -29,7 +26,6 @@ namespace WpfScreenCapture
 			return bitmap;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static byte[] GetBitmapPngData(Bitmap bitmap)
 		{
 			using (MemoryStream memoryStream = new MemoryStream())
@@ -39,7 +35,6 @@ namespace WpfScreenCapture
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static BitmapSource SealDataToBitmapSource(byte[] imageData, bool isPng)
 		{
 			if (isPng)
@@ -54,13 +49,11 @@ namespace WpfScreenCapture
 			return ToBitmapSource(bitmapPngData);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static BitmapSource ToBitmapSource(byte[] imageData)
 		{
 			return ToBitmapSourceNew(imageData);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static global::System.Windows.Media.PixelFormat ToWPFImageFormats(global::System.Drawing.Imaging.PixelFormat pixelFormat)
 		{
 			if (pixelFormat == global::System.Drawing.Imaging.PixelFormat.Format24bppRgb)
@@ -82,7 +75,6 @@ namespace WpfScreenCapture
 			throw new Exception("不支持的格式");
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static BitmapSource ToBitmapSourceNew(byte[] imageData)
 		{
 			BitmapSource bitmapSource = new ImageSourceConverter().ConvertFrom(imageData) as BitmapSource;
@@ -90,13 +82,11 @@ namespace WpfScreenCapture
 			return bitmapSource;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static BitmapSource ToBitmapSource(global::System.Drawing.Bitmap bitmap)
 		{
 			return ToBitmapSourceNew(GetBitmapPngData(bitmap));
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static BitmapSource ToBitmapSourceFast2(Bitmap bitmap)
 		{
 			BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, bitmap.PixelFormat);
@@ -113,7 +103,6 @@ namespace WpfScreenCapture
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static ImageSource FromFile(string fileName)
 		{
 			BitmapImage bitmapImage = new BitmapImage();
@@ -128,7 +117,6 @@ namespace WpfScreenCapture
 			return bitmapImage;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static Bitmap GetScreenSnapshot()
 		{
 			global::System.Drawing.Rectangle virtualScreen = global::System.Windows.Forms.SystemInformation.VirtualScreen;
@@ -140,7 +128,6 @@ namespace WpfScreenCapture
 			return bitmap;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static global::System.Windows.Rect ToRect(global::System.Windows.Point pt1, global::System.Windows.Point pt2)
 		{
 			global::System.Windows.Point point = new global::System.Windows.Point(Math.Min(pt1.X, pt2.X), Math.Min(pt1.Y, pt2.Y));

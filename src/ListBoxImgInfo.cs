@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Media.Imaging;
 
@@ -10,12 +9,10 @@ namespace WpfScreenCapture
 
 		public BitmapSource ImgSource
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return imgSource;
 			}
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
 				imgSource = value;

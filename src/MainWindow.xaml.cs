@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -9,7 +8,6 @@ namespace WpfScreenCapture
 	{
 		private int maxImgPool = 50;
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public MainWindow()
 		{
 			InitializeComponent();
@@ -17,7 +15,6 @@ namespace WpfScreenCapture
 			base.Topmost = true;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void Window_Loaded(object sender, RoutedEventArgs e)
 		{
 			base.WindowStartupLocation = WindowStartupLocation.Manual;
@@ -25,21 +22,18 @@ namespace WpfScreenCapture
 			base.Top = 10.0;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void BtnCapture_Click(object sender, RoutedEventArgs e)
 		{
 			Hide();
 			ShowCaptureWnd(false);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void BtnCaptureAndEdit_Click(object sender, RoutedEventArgs e)
 		{
 			Hide();
 			ShowCaptureWnd(true);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void ShowCaptureWnd(bool cutImageEdit)
 		{
 			WindowScreen windowScreen = new WindowScreen();
@@ -64,24 +58,20 @@ namespace WpfScreenCapture
 			base.Visibility = Visibility.Visible;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void BtnCaptureNotHideWnd_Click(object sender, RoutedEventArgs e)
 		{
 			ShowCaptureWnd(false);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void Window_MouseDown(object sender, MouseButtonEventArgs e)
 		{
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void Window_MouseUp(object sender, MouseButtonEventArgs e)
 		{
 			ReleaseMouseCapture();
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void StackPanel_MouseDown(object sender, MouseButtonEventArgs e)
 		{
 			if (e.LeftButton == MouseButtonState.Pressed)
@@ -90,19 +80,16 @@ namespace WpfScreenCapture
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void TxtMinimize_MouseDown(object sender, MouseButtonEventArgs e)
 		{
 			base.WindowState = WindowState.Minimized;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void TextBlock_MouseDown(object sender, MouseButtonEventArgs e)
 		{
 			Close();
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void ListboxImgCut_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
 			if (listboxImgCut.SelectedItem is ListBoxImgInfo listBoxImgInfo)
@@ -111,7 +98,6 @@ namespace WpfScreenCapture
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void BtnShowImgList_Click(object sender, RoutedEventArgs e)
 		{
 			if (listboxImgCut.Visibility == Visibility.Visible)

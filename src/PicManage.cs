@@ -11,7 +11,6 @@ using System.IO;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
-using System.Runtime.CompilerServices;
 
 namespace WpfScreenCapture
 {
@@ -28,7 +27,6 @@ namespace WpfScreenCapture
         /// <param name="height">要裁剪的高度</param>
         /// <param name="fileSaveUrl">文件保存路径</param> 
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool SplitPic(string fromFile, int startX, int startY, int width, int height, string fileSaveUrl)
         {
             //从文件取得图片对象，并使用流中嵌入的颜色管理信息
@@ -72,7 +70,6 @@ namespace WpfScreenCapture
         /// </summary>
         /// <param name="filePath"></param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static ImageCodecInfo GetCodeInfo(string filePath)
         {
             // The extension is lowercased so ".JPG" matches. Only .jpg, .bmp and .tif are
@@ -114,7 +111,6 @@ namespace WpfScreenCapture
         /// <param name="destImage">目标图片变量</param>
         /// <param name="destWidth">目标图片宽度，为0时取裁剪宽度</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool SplitPic(Image initImage, int startX, int startY, int width, int height, ref Image destImage, int destWidth = 0)
         {
             // The start point must lie inside the source. A start at or past the right or bottom
@@ -192,7 +188,6 @@ namespace WpfScreenCapture
         /// <param name="newWidth">缩放宽度</param> 
         /// <param name="newHeight">缩放高度</param> 
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool ZoomAuto(System.Drawing.Image initImage, ref System.Drawing.Image newImage, double newWidth, double newHeight)
         {
             // Casting truncates fractional sizes, so 199.9 becomes 199.
@@ -227,7 +222,6 @@ namespace WpfScreenCapture
         /// </summary>
         /// <param name="filePath"></param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static System.Drawing.Image GetFromFile(string filePath)
         {
             // The whole file is read into a byte array and closed before decoding, so the file is

@@ -13,7 +13,6 @@ using System.Windows.Interop;
 using System.Drawing.Drawing2D;
 using System.Windows.Media.Imaging;
 using System.Drawing.Imaging;
-using System.Runtime.CompilerServices;
 
 namespace WpfScreenCapture
 {
@@ -28,19 +27,16 @@ namespace WpfScreenCapture
 
         public static Dpi ScreenDpi 
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return _screenDpi;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 _screenDpi = value;
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int PxToPix(Dpi dpi, double px)
         {
             // Only the horizontal density is used. For example, 100 px at 144 dpi gives 100 / 96 *
@@ -48,7 +44,6 @@ namespace WpfScreenCapture
             return (int)(px / 96.0 * dpi.X);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int PxToPix(double px)
         {
             // Uses the shared ScreenDpi.
@@ -57,7 +52,6 @@ namespace WpfScreenCapture
 
         #endregion
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static BitmapSource CutImage(BitmapSource bitmapSource, Int32Rect cut)
         {
             // Bytes per row of the crop: 32 bits per pixel over a width of 10 gives 40.
@@ -72,7 +66,6 @@ namespace WpfScreenCapture
             return BitmapSource.Create(cut.Width, cut.Height, ScreenDpi.X, ScreenDpi.Y, PixelFormats.Bgr32, null, image, stride);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Bitmap ImageSourceToBitmap(ImageSource imageSource)
         {
             // The cast throws InvalidCastException for any ImageSource that is not a BitmapSource.
@@ -88,7 +81,6 @@ namespace WpfScreenCapture
             return bmp;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static BitmapImage BitmapToBitmapImage(Bitmap bitmap)
         {
             using (var memory = new MemoryStream())

@@ -12,14 +12,12 @@ namespace WpfScreenCapture.Properties
 
 		public static Settings Default
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return defaultInstance;
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		static Settings()
 		{
 			defaultInstance = (Settings)Synchronized(new Settings());
