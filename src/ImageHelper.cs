@@ -20,7 +20,7 @@ namespace WpfScreenCapture
 		{
 			for (int i = 0; i < 3; i++)
 			{
-				global::System.Drawing.Color transparencyKey = global::System.Drawing.Color.FromArgb(255 - i, 255 - i, 255 - i);
+				System.Drawing.Color transparencyKey = System.Drawing.Color.FromArgb(255 - i, 255 - i, 255 - i);
 				bitmap.MakeTransparent(transparencyKey);
 			}
 			return bitmap;
@@ -54,23 +54,23 @@ namespace WpfScreenCapture
 			return ToBitmapSourceNew(imageData);
 		}
 
-		private static global::System.Windows.Media.PixelFormat ToWPFImageFormats(global::System.Drawing.Imaging.PixelFormat pixelFormat)
+		private static System.Windows.Media.PixelFormat ToWPFImageFormats(System.Drawing.Imaging.PixelFormat pixelFormat)
 		{
-			if (pixelFormat == global::System.Drawing.Imaging.PixelFormat.Format24bppRgb)
+			if (pixelFormat == System.Drawing.Imaging.PixelFormat.Format24bppRgb)
 			{
-				return global::System.Windows.Media.PixelFormats.Bgr24;
+				return System.Windows.Media.PixelFormats.Bgr24;
 			}
-			if (pixelFormat == global::System.Drawing.Imaging.PixelFormat.Format32bppRgb)
+			if (pixelFormat == System.Drawing.Imaging.PixelFormat.Format32bppRgb)
 			{
-				return global::System.Windows.Media.PixelFormats.Bgr32;
+				return System.Windows.Media.PixelFormats.Bgr32;
 			}
-			if (pixelFormat == global::System.Drawing.Imaging.PixelFormat.Format32bppArgb)
+			if (pixelFormat == System.Drawing.Imaging.PixelFormat.Format32bppArgb)
 			{
-				return global::System.Windows.Media.PixelFormats.Bgra32;
+				return System.Windows.Media.PixelFormats.Bgra32;
 			}
-			if (pixelFormat == global::System.Drawing.Imaging.PixelFormat.Format8bppIndexed)
+			if (pixelFormat == System.Drawing.Imaging.PixelFormat.Format8bppIndexed)
 			{
-				return global::System.Windows.Media.PixelFormats.Indexed8;
+				return System.Windows.Media.PixelFormats.Indexed8;
 			}
 			throw new Exception("不支持的格式");
 		}
@@ -82,7 +82,7 @@ namespace WpfScreenCapture
 			return bitmapSource;
 		}
 
-		public static BitmapSource ToBitmapSource(global::System.Drawing.Bitmap bitmap)
+		public static BitmapSource ToBitmapSource(System.Drawing.Bitmap bitmap)
 		{
 			return ToBitmapSourceNew(GetBitmapPngData(bitmap));
 		}
@@ -92,8 +92,8 @@ namespace WpfScreenCapture
 			BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, bitmap.PixelFormat);
 			try
 			{
-				global::System.Windows.Media.PixelFormat pixelFormats = ToWPFImageFormats(bitmap.PixelFormat);
-				BitmapPalette palette = (pixelFormats == global::System.Windows.Media.PixelFormats.Indexed8) ? new BitmapPalette(bitmap.Palette.Entries.Select(c => global::System.Windows.Media.Color.FromArgb(c.A, c.R, c.G, c.B)).ToList()) : null;
+				System.Windows.Media.PixelFormat pixelFormats = ToWPFImageFormats(bitmap.PixelFormat);
+				BitmapPalette palette = (pixelFormats == System.Windows.Media.PixelFormats.Indexed8) ? new BitmapPalette(bitmap.Palette.Entries.Select(c => System.Windows.Media.Color.FromArgb(c.A, c.R, c.G, c.B)).ToList()) : null;
 				BitmapSource result = BitmapSource.Create(bitmapData.Width, bitmapData.Height, bitmap.HorizontalResolution, bitmap.VerticalResolution, pixelFormats, palette, bitmapData.Scan0, bitmapData.Stride * bitmapData.Height, bitmapData.Stride);
 				return result;
 			}
@@ -119,8 +119,8 @@ namespace WpfScreenCapture
 
 		public static Bitmap GetScreenSnapshot()
 		{
-			global::System.Drawing.Rectangle virtualScreen = global::System.Windows.Forms.SystemInformation.VirtualScreen;
-			Bitmap bitmap = new Bitmap(virtualScreen.Width, virtualScreen.Height, global::System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+			System.Drawing.Rectangle virtualScreen = System.Windows.Forms.SystemInformation.VirtualScreen;
+			Bitmap bitmap = new Bitmap(virtualScreen.Width, virtualScreen.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 			using (Graphics graphics = Graphics.FromImage(bitmap))
 			{
 				graphics.CopyFromScreen(virtualScreen.X, virtualScreen.Y, 0, 0, virtualScreen.Size, CopyPixelOperation.SourceCopy);
@@ -128,12 +128,12 @@ namespace WpfScreenCapture
 			return bitmap;
 		}
 
-		public static global::System.Windows.Rect ToRect(global::System.Windows.Point pt1, global::System.Windows.Point pt2)
+		public static System.Windows.Rect ToRect(System.Windows.Point pt1, System.Windows.Point pt2)
 		{
-			global::System.Windows.Point point = new global::System.Windows.Point(Math.Min(pt1.X, pt2.X), Math.Min(pt1.Y, pt2.Y));
-			point = new global::System.Windows.Point(Math.Max(0.0, point.X), Math.Max(0.0, point.Y));
-			global::System.Windows.Size size = new global::System.Windows.Size(Math.Abs(pt1.X - pt2.X), Math.Abs(pt1.Y - pt2.Y));
-			return new global::System.Windows.Rect(point, size);
+			System.Windows.Point point = new System.Windows.Point(Math.Min(pt1.X, pt2.X), Math.Min(pt1.Y, pt2.Y));
+			point = new System.Windows.Point(Math.Max(0.0, point.X), Math.Max(0.0, point.Y));
+			System.Windows.Size size = new System.Windows.Size(Math.Abs(pt1.X - pt2.X), Math.Abs(pt1.Y - pt2.Y));
+			return new System.Windows.Rect(point, size);
 		}
 	}
 }
