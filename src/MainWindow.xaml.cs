@@ -12,14 +12,14 @@ namespace WpfScreenCapture
 		{
 			InitializeComponent();
 			imgScreen.Visibility = Visibility.Hidden;
-			base.Topmost = true;
+			Topmost = true;
 		}
 
 		private void Window_Loaded(object sender, RoutedEventArgs e)
 		{
-			base.WindowStartupLocation = WindowStartupLocation.Manual;
-			base.Left = 5.0;
-			base.Top = 10.0;
+			WindowStartupLocation = WindowStartupLocation.Manual;
+			Left = 5.0;
+			Top = 10.0;
 		}
 
 		private void BtnCapture_Click(object sender, RoutedEventArgs e)
@@ -55,7 +55,7 @@ namespace WpfScreenCapture
 					listboxImgCut.Items.RemoveAt(listboxImgCut.Items.Count - 1);
 				}
 			}
-			base.Visibility = Visibility.Visible;
+			Visibility = Visibility.Visible;
 		}
 
 		private void BtnCaptureNotHideWnd_Click(object sender, RoutedEventArgs e)
@@ -82,7 +82,7 @@ namespace WpfScreenCapture
 
 		private void TxtMinimize_MouseDown(object sender, MouseButtonEventArgs e)
 		{
-			base.WindowState = WindowState.Minimized;
+			WindowState = WindowState.Minimized;
 		}
 
 		private void TextBlock_MouseDown(object sender, MouseButtonEventArgs e)
